@@ -11,7 +11,6 @@ using Sage.Business.CRE;
 using Sage.Data.AOF;
 using Sage.Data.CRE;
 using Sage.Diagnostics;
-using Sage.Presentation.Windows.Forms;
 
 namespace Sage.Presentation.CRE
 {
