@@ -151,6 +151,9 @@ namespace Sage.Presentation.CRE
           // This match is case-sensitive, unlike the one in SetSelected(string).
           if (item!=null && item.Text==lastSelected.Name)
           {
+            // Mono does not unselect the first item, which Names selected, until the list has a
+            // handle.
+            listView.Items[0].Selected = false;
             item.Selected = true;
             setItem = true;
             break;
