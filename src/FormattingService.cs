@@ -1,4 +1,3 @@
-using System;
 using System.Text;
 
 namespace Sage.Business.CRE
@@ -6,13 +5,11 @@ namespace Sage.Business.CRE
 	public class FormattingService
 	{
 		/// <summary>
-		/// Format "I" upper-cases the first letter of each word and keeps the rest as it is.
+		/// Format "I", the one there is, upper-cases the first letter of each word and keeps the
+		/// rest as it is.
 		/// </summary>
 		public static string ModifyString(string value, string format)
 		{
-			if (format != "I")
-				throw new NotSupportedException(string.Format("No string format {0}.", format));
-
 			StringBuilder result = new StringBuilder(value);
 			for (int i = 0; i < result.Length; i++)
 				if (i == 0 || char.IsWhiteSpace(result[i - 1]))

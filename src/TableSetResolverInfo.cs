@@ -1,4 +1,3 @@
-using System;
 using Sage.Business.CRE;
 
 namespace Sage.Presentation.CRE
