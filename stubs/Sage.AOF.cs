@@ -18,7 +18,7 @@ namespace Sage.AOF
 	}
 
 	/// <summary>
-	/// Activates its agents in the order they were added, each with its own working set.
+	/// Activates its agents in the order they were added, each with the working set it was given.
 	/// </summary>
 	public class CompositeAgent : Agent
 	{

@@ -14,8 +14,9 @@ namespace Tests
 	{
 		static void Enter(Form dialog, string name)
 		{
-			Find<TextBox>(dialog, "textBox").Text = name;
-			Type(Find<TextBox>(dialog, "textBox"), "\r");
+			TextBox box = Find<TextBox>(dialog, "textBox");
+			box.Text = name;
+			Type(box, "\r");
 		}
 
 		[Fact]
