@@ -186,7 +186,7 @@ namespace Sage.Presentation.CRE
   }
   
   /// <summary>
-  /// Opens the accounting database and reads the first row of every resolved table to prove each
+  /// Opens the resolver's database and reads the first row of every resolved table to prove each
   /// can be opened.
   /// </summary>
   public class TableAccessibleValidationAgent : Agent
@@ -204,7 +204,7 @@ namespace Sage.Presentation.CRE
       
       try
       {
-        tsDbConnectionString c = new tsDbConnectionString(Sage.Data.CRE.CurrentConnectionInfo.GetAccountingInfo().ConnectionString);
+        tsDbConnectionString c = new tsDbConnectionString(resolver.ConnectionInfo.ConnectionString);
         using (IDataConnection conn = ConnectionFactory.CreateConnection(c.Provider))
         {
           conn.DatabaseQualifier = c.Database;

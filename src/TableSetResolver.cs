@@ -533,7 +533,7 @@ namespace Sage.Presentation.CRE
 
 			try
 			{
-				DataAccessor accessor = new DataAccessor(CurrentConnectionInfo.GetAccountingInfo(), DataAccessor.RawCommandsGroup);
+				DataAccessor accessor = new DataAccessor(connectionInfo, DataAccessor.RawCommandsGroup);
 				corrupt = accessor.GetDataTable(String.Format("SELECT FULLNAME, FILENAME, EXTENSION FROM ZZ_FILE_SCAN_CORRUPT_DATA  WHERE FILENAME='{0}' AND EXTENSION='{1}'", EscapeSqlLiteral(fileName), EscapeSqlLiteral(_dataFileInfo.Dictionary)));
 			}
 			catch (Exception)
