@@ -241,6 +241,7 @@ namespace Sage.Presentation.CRE
     {
       if( disposing )
       {
+        _decayTimer.Dispose();
         if(components != null)
         {
           components.Dispose();
@@ -598,8 +599,8 @@ namespace Sage.Presentation.CRE
       pnt.x = p.X; 
       pnt.y = System.Windows.Forms.Cursor.Position.Y;
       IntPtr hWnd = WindowFromPoint(pnt);
-      // The tip stays while the cursor is over it. The timer is never stopped, so this check
-      // repeats every 5 seconds.
+      // The tip stays while the cursor is over it. The timer is stopped only when the dialog is
+      // disposed, so this check repeats every 5 seconds.
       if ((int)hWnd != toolTip.WindowHandle) toolTip.Hide();
     }
   }

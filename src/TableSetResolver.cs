@@ -303,6 +303,7 @@ namespace Sage.Presentation.CRE
 			askName.Ready(_dataFileInfo.Code);
 		
 			DialogResult result = askName.ShowDialog();
+			askName.Dispose();
 
             if (result == DialogResult.OK)
             {
@@ -478,10 +479,12 @@ namespace Sage.Presentation.CRE
 			if (DialogResult.OK == fileSelection.ShowDialog())
 			{
 				string name = fileSelection.SelectedName;
+				fileSelection.Dispose();
 				return classNames.Code(name);
 			}
 			else
 			{
+				fileSelection.Dispose();
 				// Closing the selection dialog without OK is turned into a ResolveCancelException,
 				// which Resolve records as Cancelled.
 				throw new ResolveCancelException();
