@@ -421,6 +421,8 @@ namespace Sage.Presentation.CRE
       {
         // Every item's Tag is the TableSetName set in Names.
         TableSetName name = listView.SelectedItems[0].Tag as TableSetName;
+        // Typing a name selects its item; the text is left as typed when it already names the item.
+        if (string.Compare(textBox.Text, name.Name, true) != 0)
           textBox.Text = name.Name;
         }
       }
