@@ -439,12 +439,12 @@ namespace Sage.Presentation.CRE
 				else
 				{
 					// Prompt the user to create/select an variation of the file.
-                    TableSetName xx = PromptName(classNames, names);
+                    TableSetName promptedName = PromptName(classNames, names);
 
                     // On cancel ResolvedName stays null, as reset at the start of Resolve.
                     if (status != ResolveStatus.Cancelled)
                     {
-                        _dataFileInfo.ResolvedName = xx;
+                        _dataFileInfo.ResolvedName = promptedName;
                     }
                 }
             }
@@ -551,11 +551,11 @@ namespace Sage.Presentation.CRE
 			row = corrupt.Rows[0];
 			// The first two characters of the stored extension, in upper case, open the warning
 			// message.
-			string status = ((string) row["EXTENSION"]).Substring(0, 2).ToUpper();
+			string dictionaryPrefix = ((string) row["EXTENSION"]).Substring(0, 2).ToUpper();
 			string fullName = (string) row["FULLNAME"];
 
 			String msg = String.Format(qfmtCorrupt,
-				status,
+				dictionaryPrefix,
 				fileDescription,
 				"data file",
 				Environment.NewLine,
