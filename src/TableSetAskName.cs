@@ -119,14 +119,12 @@ namespace Sage.Presentation.CRE
         this.names = value; //assign name array
 
         listView.Items.Clear();
-        ArrayList strings = new ArrayList();
         foreach (TableSetName name in names)
         {
           string [] itemText = new string[] {name.Name, name.ClassName.Name};
           ListViewItem item = new ListViewItem(itemText);
           item.Tag = name;
           this.listView.Items.Add(item);
-          strings.Add(name.Name);
         }
         // Selecting the first item raises SelectedIndexChanged, which copies its name into the
         // text box.
@@ -224,8 +222,7 @@ namespace Sage.Presentation.CRE
       get 
       {
         // For example, "Jan" with Dictionary "ABC" gives "Jan.abc".
-        string name = string.Format("{0}.{1}", SelectedName, classNames.Dictionary.ToLower());
-        return name;
+        return string.Format("{0}.{1}", SelectedName, classNames.Dictionary.ToLower());
       }
     }
 
@@ -599,7 +596,7 @@ namespace Sage.Presentation.CRE
       pnt = new POINT();
       System.Drawing.Point p = System.Windows.Forms.Cursor.Position;
       pnt.x = p.X; 
-      pnt.y = System.Windows.Forms.Cursor.Position.Y;
+      pnt.y = p.Y;
       IntPtr hWnd = WindowFromPoint(pnt);
       // The tip stays while the cursor is over it. The timer is stopped only when the dialog is
       // disposed, so this check repeats every 5 seconds.
