@@ -475,19 +475,19 @@ namespace Sage.Presentation.CRE
 				return _dataFileInfo.Code;
 
 			// otherwise, prompt for the code
-			FileSelectionForm fileSelection = new FileSelectionForm(classNames, code_in);
-			if (DialogResult.OK == fileSelection.ShowDialog())
+			using (FileSelectionForm fileSelection = new FileSelectionForm(classNames, code_in))
 			{
-				string name = fileSelection.SelectedName;
-				fileSelection.Dispose();
-				return classNames.Code(name);
-			}
-			else
-			{
-				fileSelection.Dispose();
-				// Closing the selection dialog without OK is turned into a ResolveCancelException,
-				// which Resolve records as Cancelled.
-				throw new ResolveCancelException();
+				if (DialogResult.OK == fileSelection.ShowDialog())
+				{
+					string name = fileSelection.SelectedName;
+					return classNames.Code(name);
+				}
+				else
+				{
+					// Closing the selection dialog without OK is turned into a ResolveCancelException,
+					// which Resolve records as Cancelled.
+					throw new ResolveCancelException();
+				}
 			}
 		}
 
